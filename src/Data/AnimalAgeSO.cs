@@ -2,7 +2,6 @@ using ElleLia.Core.Architecture.Data;
 using ElleLia.VF.DateTime.Data;
 using ElleLia.VF.Items.Data;
 using System;
-using Unity.Profiling;
 using UnityEngine;
 using UnityEngine.Localization;
 

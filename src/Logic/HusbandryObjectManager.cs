@@ -16,7 +16,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Analytics;
-using Utilities.Extensions;
 
 namespace ElleLia.VF.Breeding.Logic
 {

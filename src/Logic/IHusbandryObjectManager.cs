@@ -1,7 +1,6 @@
 using ElleLia.Core.Architecture.Data;
 using ElleLia.Core.Architecture.Logic;
 using ElleLia.Helpers;
-using ElleLia.Services;
 using ElleLia.VF.Breeding.Data;
 using ElleLia.VF.Construction.Logic;
 using ElleLia.VF.Items.Data;

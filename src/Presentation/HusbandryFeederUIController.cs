@@ -17,6 +17,30 @@ namespace ElleLia.VF.Breeding.Presentation
 {
     public partial class HusbandryFeederUIController : PanelController
     {
+        // Scene managers, taken in the constructor; player managers, taken in OnStart.
+        private readonly IInputSceneManager _inputSceneManager;
+        private readonly ISceneAudioManager _audioManager;
+        private IInventoryObjectManager _inventoryPlayerManager;
+        private IInteractionPlayerManager _interactionPlayerManager;
+
+        // View references (PanelElements 1 to 4).
+        private readonly Image _itemIconImage;
+        private readonly TextMeshProUGUI _finalAmountText;
+        private readonly TextMeshProUGUI _itemAmountText;
+        private readonly Slider _amountSlider;
+        private readonly Button _increaseArrow;
+        private readonly Button _decreaseArrow;
+        private readonly TextMeshProUGUI _minSliderText;
+        private readonly TextMeshProUGUI _maxSliderText;
+        private readonly Button _submitButton;
+
+        private readonly HusbandryFeederUIPanelSFXCollection _sfxCollection;
+
+        // The feeder whose interaction opened the panel (null while closed) and the feed the
+        // inventory held when the panel was set up.
+        private IHusbandryFeederObjectManager _feederObjectManager;
+        private int _inventoryFodderAmount;
+
         /// <summary>
         /// Panel for a husbandry feeder: opens when the player starts an interaction with a feeder,
         /// lets them pick an amount of that feeder's feed item up to what the inventory holds, and

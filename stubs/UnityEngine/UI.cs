@@ -166,6 +166,14 @@ namespace UnityEngine.UI
     {
         protected DrivenRectTransformTracker m_Tracker;
 
+        /// <summary>
+        /// A layout that wakes asks for a rebuild at the end of the frame, as the engine's does on enable.
+        /// </summary>
+        private void Awake()
+        {
+            LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform);
+        }
+
         public abstract void CalculateLayoutInputHorizontal();
         public abstract void CalculateLayoutInputVertical();
         public abstract void SetLayoutHorizontal();

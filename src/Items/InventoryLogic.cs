@@ -1,0 +1,80 @@
+// Game module Items: the player's inventory with its silver.
+using ElleLia.Core.Architecture.Data;
+using ElleLia.Core.Architecture.Logic;
+using ElleLia.VF.Items.Data;
+using ElleLia.VF.Items.Logic;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace ElleLia.VF.Items.Inventory.Logic
+{
+    /// <summary>
+    /// The items and silver an object carries.
+    /// </summary>
+    public interface IInventoryObjectManager : ILogicManager<IObjectContainer>
+    {
+        Items.Logic.Inventory Inventory { get; }
+        IReadOnlyList<ItemStack> GetStacks(ItemSchemeSO p_scheme);
+        void Add(ItemSchemeSO p_scheme, int p_amount);
+        bool Remove(ItemSchemeSO p_scheme, string p_tag, int p_amount);
+        int GetCurrencyAmount();
+        bool AddCurrencyAmount(int p_amount);
+        bool RemoveCurrencyAmount(int p_amount);
+    }
+
+    /// <summary>
+    /// Inventory and silver of the player; silver never goes below 0 or past int.MaxValue.
+    /// </summary>
+    public class InventoryObjectManager : LogicManager<IObjectContainer>, IInventoryObjectManager
+    {
+        private int _currency;
+
+        public Items.Logic.Inventory Inventory { get; } = new();
+
+        public InventoryObjectManager(IObjectContainer p_container, int p_currency = 0) : base(p_container)
+        {
+            _currency = Math.Max(0, p_currency);
+        }
+
+        public IReadOnlyList<ItemStack> GetStacks(ItemSchemeSO p_scheme) => Inventory.GetStacks(p_scheme);
+
+        public void Add(ItemSchemeSO p_scheme, int p_amount) => Inventory.Add(p_scheme, p_amount);
+
+        public bool Remove(ItemSchemeSO p_scheme, string p_tag, int p_amount) => Inventory.Remove(p_scheme, p_tag, p_amount);
+
+        public int GetCurrencyAmount() => _currency;
+
+        public bool AddCurrencyAmount(int p_amount)
+        {
+            if (p_amount < 0 || p_amount > int.MaxValue - _currency)
+                return false;
+            _currency += p_amount;
+            return true;
+        }
+
+        public bool RemoveCurrencyAmount(int p_amount)
+        {
+            if (p_amount < 0 || p_amount > _currency)
+                return false;
+            _currency -= p_amount;
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// Puts an inventory with its starting silver and items on the object.
+    /// </summary>
+    public class InventoryObjectInstaller : ObjectContainerInstaller
+    {
+        [SerializeField] private int _currency;
+        [SerializeField] private ItemReference[] _items = new ItemReference[0];
+
+        public override void Install()
+        {
+            var manager = new InventoryObjectManager(Container, _currency);
+            foreach (ItemReference item in _items)
+                manager.Inventory.Add(item);
+        }
+    }
+}
