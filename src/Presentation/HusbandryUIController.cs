@@ -156,8 +156,7 @@ namespace ElleLia.VF.Breeding.Presentation
             LocalizedString p_breedingTabLabel, LocalizedString p_buildingTabLabel, LocalizedString p_workEfficiencyLabel,
             LocalizedString p_feedLabel, LocalizedString p_productionLabel) : base(ref p_baseData)
         {
-            // Every sound may be left unset, the whole collection too.
-            _audioData = p_audioData ?? new HusbandryUIAudio();
+            _audioData = p_audioData;
             _breedingLocalizedLabel = p_breedingTabLabel;
             _buildingLocalizedLabel = p_buildingTabLabel;
             _workEfficiencyLocalizedLabel = p_workEfficiencyLabel;

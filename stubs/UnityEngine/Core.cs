@@ -214,6 +214,10 @@ namespace UnityEngine
         [SerializeField]
         private Keyframe[] _keys;
 
+        public AnimationCurve() : this(new Keyframe[0])
+        {
+        }
+
         public AnimationCurve(params Keyframe[] p_keys)
         {
             _keys = p_keys.OrderBy(x => x.time).ToArray();
