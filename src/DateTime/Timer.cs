@@ -2,15 +2,13 @@
 using ElleLia.Core.Architecture.Data;
 using ElleLia.Core.Save.Logic;
 using System;
-using System.Linq;
-using System.Reflection;
 
 namespace ElleLia.VF.DateTime.Logic
 {
     /// <summary>
     /// Counts game minutes up to its length, sped up by its time multiplier, and raises OnComplete
     /// once when the clock reaches its end; an absolute timer ends at a fixed game minute. A saved
-    /// timer keeps its progress and the names of its publisher's own handlers, bound again on load.
+    /// timer keeps its progress; a loaded one comes back without handlers.
     /// </summary>
     public class Timer
     {
@@ -67,8 +65,6 @@ namespace ElleLia.VF.DateTime.Logic
             p_register.SetValue(0, _minutes);
             p_register.SetValue(1, (float)_elapsed);
             p_register.SetValue(2, _multiplier);
-            string[] handlers = OnComplete?.GetInvocationList().Where(x => x.Target == Publisher).Select(x => x.Method.Name).ToArray();
-            p_register.SetValue(3, handlers ?? Array.Empty<string>());
         }
 
         public static Timer LoadAndCreate(ILoadRegisterController p_register, object p_publisher, ISceneContainer p_scene)
@@ -76,18 +72,6 @@ namespace ElleLia.VF.DateTime.Logic
             Timer timer = p_scene.GetElement<IDateTimeSceneManager>(true).CreateTimer(p_register.GetValue<ulong>(0), p_publisher, 0UL);
             timer._elapsed = p_register.GetValue<float>(1);
             timer._multiplier = p_register.GetValue<float>(2);
-            foreach (string name in p_register.GetValue<string[]>(3, true) ?? Array.Empty<string>())
-            {
-                MethodInfo method = null;
-                for (Type type = p_publisher.GetType(); method == null && type != null; type = type.BaseType)
-                {
-                    method = type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                }
-                if (method != null)
-                {
-                    timer.OnComplete += (Action)Delegate.CreateDelegate(typeof(Action), p_publisher, method);
-                }
-            }
             return timer;
         }
     }

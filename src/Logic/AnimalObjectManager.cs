@@ -336,6 +336,10 @@ namespace ElleLia.VF.Breeding.Logic
             {
                 _dateTimeSceneManager.CreateTimer(_cachedFeedEndMinute, this, FeedTimerHandler);
             }
+            if (_currentAge.CanReproduce && _data.Scheme.CanBePregnant)
+            {
+                CreateReproductionTimer();
+            }
             
             // An empty Guid means no saved timer, so a fresh renewal timer is created instead.
             if (timerGuid != Guid.Empty)
@@ -343,6 +347,7 @@ namespace ElleLia.VF.Breeding.Logic
                 p_register.SubscribeRuntimeRegisterLoadCallback(timerGuid, register =>
                 {
                     _resourcesRenewalTimer = Timer.LoadAndCreate(register, this, Container.Scene);
+                    _resourcesRenewalTimer.OnComplete += ResourcesRenewalTimerHandler;
                 });
             }
             else
