@@ -78,8 +78,18 @@ namespace ElleLia.VF.Breeding.Example
                 Button("Workers_Up_Arrow", building), Button("Workers_Down_Arrow", building));
             UiElement upgrades = Element("Upgrades", building);
             RectTransform upgradeRow = Row("Upgrade_Row", upgrades, typeof(ConstructionUpgradeUiController));
+            Button build = Button("Build_Button", upgradeRow, typeof(HusbandryUIUpgradeButtonController));
+            CanvasGroup State(string p_state)
+            {
+                GameObject image = Node($"{p_state}_Image", build.transform, typeof(CanvasGroup), typeof(Image));
+                image.GetComponent<Image>().sprite = new Sprite($"Upgrade_{p_state}");
+                return image.GetComponent<CanvasGroup>();
+            }
+
+            var upgradeButton = build.GetComponent<HusbandryUIUpgradeButtonController>().Set("_button", build)
+                .Set("_disabledImage", State("Disabled")).Set("_availableImage", State("Available")).Set("_boughtImage", State("Bought"));
             upgradeRow.GetComponent<ConstructionUpgradeUiController>().Set("_nameText", Text("Name_Text", upgradeRow))
-                .Set("_costText", Text("Cost_Text", upgradeRow)).Set("_buildButton", Button("Build_Button", upgradeRow));
+                .Set("_costText", Text("Cost_Text", upgradeRow)).Set("_buildButton", build).Set("_upgradeButton", upgradeButton);
             HusbandryElements = new[]
             {
                 tabs, breeding, animals, buyList, summary, productionHeader, productions, buildingHeader,

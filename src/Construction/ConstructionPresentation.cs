@@ -1,4 +1,5 @@
 // Game module Construction: the row of a building upgrade with its cost and build button.
+using ElleLia.VF.Breeding.Presentation;
 using ElleLia.VF.Construction.Logic;
 using ElleLia.VF.LargeResources.Data;
 using System.Linq;
@@ -9,7 +10,7 @@ using UnityEngine.UI;
 namespace ElleLia.VF.Construction.Presentation
 {
     /// <summary>
-    /// Shows one upgrade: name, cost (or the built text) and a build button usable while unbuilt and affordable.
+    /// Shows one upgrade: name, cost (or the built text) and a build button usable while unbuilt and affordable, with its state images.
     /// </summary>
     public class ConstructionUpgradeUiController : MonoBehaviour
     {
@@ -17,6 +18,8 @@ namespace ElleLia.VF.Construction.Presentation
         [SerializeField] private TextMeshProUGUI _costText;
         [SerializeField] private Button _buildButton;
         [SerializeField] private string _builtText = "Built";
+        // Optional: the button's state images (available, bought, or unavailable while unaffordable).
+        [SerializeField] private HusbandryUIUpgradeButtonController _upgradeButton;
 
         private ConstructionStageElement _element;
         private LargeResourcesDatabaseSO _resources;
@@ -47,6 +50,14 @@ namespace ElleLia.VF.Construction.Presentation
                 : string.Join(", ", _element.Definition.Cost.Select(x =>
                     $"{(_resources != null ? _resources.GetElementByID(x.ResourceID.Value)?.Name : null) ?? x.ResourceID.Value.ToString()} {x.Amount}"));
             _buildButton.interactable = !_element.IsBuilt && _sceneManager != null && _sceneManager.CanAfford(_element);
+            if (_upgradeButton == null)
+                return;
+            if (_element.IsBuilt)
+                _upgradeButton.SetAsBought();
+            else if (_buildButton.interactable)
+                _upgradeButton.SetAsAvailable();
+            else
+                _upgradeButton.SetAsUnavailable();
         }
 
         private void BuildClickedHandler()

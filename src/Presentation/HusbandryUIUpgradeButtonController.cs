@@ -38,9 +38,18 @@ namespace ElleLia.VF.Breeding.Presentation
         public void OnPointerEnter(PointerEventData eventData) => ToggleSelection(true);
         public void OnPointerExit(PointerEventData eventData) => ToggleSelection(false);
 
-        public void SetAsUnavailable() { }
-        public void SetAsAvailable() { }
-        public void SetAsBought() { }
+        public void SetAsUnavailable() => SetState(false, false, 1f, 0f, 0f);
+        public void SetAsAvailable() => SetState(true, false, 0f, 1f, 0f);
+        public void SetAsBought() => SetState(false, true, 0f, 0f, 1f);
+
+        private void SetState(bool p_interactable, bool p_isBought, float p_disabled, float p_available, float p_bought)
+        {
+            _button.interactable = p_interactable;
+            _isBought = p_isBought;
+            _disabledImage.alpha = p_disabled;
+            _availableImage.alpha = p_available;
+            _boughtImage.alpha = p_bought;
+        }
 
         private void ToggleSelection(bool p_flag)
         {
