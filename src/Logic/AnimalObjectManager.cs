@@ -209,9 +209,9 @@ namespace ElleLia.VF.Breeding.Logic
             }
             else
             {
-                // Without the age modifier this subtracts hours, not minutes, from a minute-based
-                // timer.
-                _ageTimer = p_hours >= _ageTimer ? 0UL : _ageTimer - p_hours;
+                // Without the age modifier each hour takes its full sixty minutes off the timer.
+                ulong elapsedMinutes = p_hours * 60UL;
+                _ageTimer = elapsedMinutes >= _ageTimer ? 0UL : _ageTimer - elapsedMinutes;
             }
 
             if (_ageTimer <= 0)
