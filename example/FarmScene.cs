@@ -131,7 +131,7 @@ namespace ElleLia.VF.Breeding.Example
             AnimalSchemeSO calfMale = Scheme("Bull Calf", Gender.Male, young, 40, 25, 1, new ItemReference[0], new[] { new ItemReference(meat, 4) });
             AnimalSchemeSO calfFemale = Scheme("Heifer Calf", Gender.Female, young, 45, 25, 1, new ItemReference[0], new[] { new ItemReference(meat, 4) });
             AnimalSchemeSO bees = Scheme("Bees", Gender.Male, swarm, 80, 40, 0, new[] { new ItemReference(honey, new Vector2Int(1, 3)) }, new ItemReference[0]);
-            cow.Set("_canBePregnant", true).Set("_baseReproductionChance", 0.5f).Set("_minReproductionChance", 1f);
+            cow.Set("_canBePregnant", true).Set("_baseReproductionChance", 1f).Set("_minReproductionChance", 1f);
             cow.ChildAnimals.AddRange(new[] { calfMale, calfFemale });
 
             InteractionDefinitionSO plateDefinition = Element<InteractionDefinitionSO>("Plate_Interaction", 458782).Set("_input", "Interact").Set("_interactionTexts", new[] { "Manage husbandry" });

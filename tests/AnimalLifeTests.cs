@@ -162,5 +162,21 @@ namespace ElleLia.VF.Breeding.Tests
             Assert.Equal((child, AnimalCreateFlag.Born), created.Last());
             Assert.Equal(Spawn(scene, 2), child.Container.GameObject.transform.position);
         }
+
+        [Fact]
+        public void Breeding_StopsOnceTheAgeCanNoLongerReproduce()
+        {
+            FarmScene scene = FarmScene.Build();
+            scene.Schemes["Bull"].Set("_ageDefinition", Object.Instantiate(scene.Ages["Adult"]));
+            scene.Ages["Adult"].Set("_time", new TimeReference(1, 0, 0));
+            scene.Feeder.AddFeed(1000);
+            Buy(scene, "Cow");
+            Buy(scene, "Bull");
+
+            scene.Clock.Wait(2881);
+
+            Assert.Equal("Old", scene.Cowshed.Animals[0].CurrentAge.Name);
+            Assert.Equal(2, scene.Cowshed.Animals.Count);
+        }
     }
 }

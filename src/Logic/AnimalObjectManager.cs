@@ -235,8 +235,8 @@ namespace ElleLia.VF.Breeding.Logic
                 return;
             }
             
-            // The timer is created only when the reproduction ability changes between ages.
-            if (_currentAge.CanReproduce != _currentAge.NextAge.CanReproduce)
+            // The timer is created only when the next age gains the reproduction ability.
+            if (!_currentAge.CanReproduce && _currentAge.NextAge.CanReproduce)
             {
                 CreateReproductionTimer();
             }
@@ -255,6 +255,12 @@ namespace ElleLia.VF.Breeding.Logic
 
         private void ReproductionIntervalTimerHandler()
         {
+            // An age that can't reproduce ends the chain of timers.
+            if (!_currentAge.CanReproduce)
+            {
+                return;
+            }
+
             CreateReproductionTimer();
             
             if (!OnCanReproduce.InvokeAllMembers())
