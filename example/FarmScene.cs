@@ -142,6 +142,7 @@ namespace ElleLia.VF.Breeding.Example
             project.Databases.AddElement(ScriptableObject.CreateInstance<AnimalsDatabaseSO>().Set("Elements", Schemes.Values.ToArray()));
             project.Databases.AddElement(ScriptableObject.CreateInstance<InteractionsDatabaseSO>().Set("_elements", new[] { plateDefinition, feederDefinition }));
             project.Databases.AddElement(ScriptableObject.CreateInstance<LargeResourcesDatabaseSO>());
+            project.Databases.AddElement(ScriptableObject.CreateInstance<ItemsDatabaseSO>().Set("_elements", Items.Values.ToArray()));
 
             // Scene managers.
             Scene = new GameSceneContainer(project);
@@ -172,7 +173,7 @@ namespace ElleLia.VF.Breeding.Example
             Root = new GameObject("Farm");
             new GameObject("Main Camera", typeof(Camera)).transform.SetParent(Root.transform);
 
-            GameObject player = Node("Player", Root.transform, typeof(ObjectContainer), typeof(InventoryObjectInstaller), typeof(InteractionPlayerInstaller));
+            GameObject player = Node("Player", Root.transform, typeof(ObjectContainer), typeof(InventoryObjectInstaller), typeof(InteractionPlayerInstaller), typeof(SaveObjectInstaller));
             player.GetComponent<InventoryObjectInstaller>().Set("_currency", 500).Set("_items", new[] { new ItemReference(hay, 12) });
 
             GameObject prefabs = new("Prefabs");

@@ -25,6 +25,7 @@ namespace ElleLia.VF.Breeding.Tests
             scene.Clock.Wait(360);
             scene.Cowshed.DestroyAnimal(bull, AnimalRemoveFlag.Slaught);
             scene.Clock.Wait(660);
+            scene.Inventory.RemoveCurrencyAmount(120);
             string path = TempFile();
             host.Execute($"save {path}");
             host.Execute($"load {path}");
@@ -39,6 +40,9 @@ namespace ElleLia.VF.Breeding.Tests
             Assert.Same(loaded.Ages["Adult"], cow.CurrentAge);
             Assert.Equal(701, cow.AgeInDays);
             Assert.Equal(0, loaded.Feeder.CurrentAmount);
+            Assert.Equal(380, loaded.Inventory.GetCurrencyAmount());
+            Assert.Equal(12, loaded.Inventory.Inventory.GetItemAmount(loaded.Items["Hay"]));
+            Assert.Equal(20, loaded.Cowshed.Chest.Inventory.GetItemAmount(loaded.Items["Meat"]));
             Assert.Equal(new[] { "Buy Cow: 1/2", "Slaughter Bull: 1/1" }, loaded.Quests.Nodes.Take(2).Select(x => x.GetObjectiveText()));
             // Hungry with one missed day, her next feed stays at 02:00, where the third miss ends her.
             loaded.Clock.Wait(59);

@@ -1,8 +1,10 @@
 // Game module Items: the player's inventory with its silver.
 using ElleLia.Core.Architecture.Data;
 using ElleLia.Core.Architecture.Logic;
+using ElleLia.Core.Save.Logic;
 using ElleLia.VF.Items.Data;
 using ElleLia.VF.Items.Logic;
+using ElleLia.VF.Save.Logic;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -24,11 +26,14 @@ namespace ElleLia.VF.Items.Inventory.Logic
     }
 
     /// <summary>
-    /// Inventory and silver of the player; silver never goes below 0 or past int.MaxValue.
+    /// Inventory and silver of the player, saved with it; silver never goes below 0 or past int.MaxValue.
     /// </summary>
-    public class InventoryObjectManager : LogicManager<IObjectContainer>, IInventoryObjectManager
+    public class InventoryObjectManager : LogicManager<IObjectContainer>, IInventoryObjectManager, ISavableObjectManager
     {
         private int _currency;
+
+        public string SaveRegisterID => "inventory";
+        public bool CanSaveObject => true;
 
         public Items.Logic.Inventory Inventory { get; } = new();
 
@@ -59,6 +64,18 @@ namespace ElleLia.VF.Items.Inventory.Logic
                 return false;
             _currency -= p_amount;
             return true;
+        }
+
+        public void Save(ISaveRegisterController p_register)
+        {
+            p_register.SetValue(0, _currency);
+            Inventory.Save(p_register, 1);
+        }
+
+        public void Load(ILoadRegisterController p_register)
+        {
+            _currency = p_register.GetValue<int>(0);
+            Inventory.Load(p_register, 1, Container.Scene.Project.Databases);
         }
     }
 

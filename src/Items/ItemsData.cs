@@ -40,6 +40,16 @@ namespace ElleLia.VF.Items.Data
     }
 
     /// <summary>
+    /// Every item scheme, looked up by ID when a save is loaded.
+    /// </summary>
+    public class ItemsDatabaseSO : DatabaseSO<ItemSchemeSO>
+    {
+        [SerializeField] private ItemSchemeSO[] _elements = new ItemSchemeSO[0];
+
+        public override ItemSchemeSO[] Elements { get => _elements; set => _elements = value; }
+    }
+
+    /// <summary>
     /// An amount of one item: fixed, or drawn from an inclusive range on each GetAmount.
     /// </summary>
     [Serializable]

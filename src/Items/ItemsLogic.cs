@@ -1,6 +1,7 @@
 // Game module Items: inventories, the building chest and the settlement's storages.
 using ElleLia.Core.Architecture.Data;
 using ElleLia.Core.Architecture.Logic;
+using ElleLia.Core.Save.Logic;
 using ElleLia.VF.Items.Data;
 using System;
 using System.Collections.Generic;
@@ -63,6 +64,23 @@ namespace ElleLia.VF.Items.Logic
 
         // The first stack of the referenced item, or null.
         public ItemStack GetStack(ItemReference p_reference) => _stacks.FirstOrDefault(x => x.Scheme == p_reference.ItemScheme);
+
+        // The stacks as item IDs and amounts under two keys; loading replaces the stacks.
+        public void Save(ISaveRegisterController p_register, uint p_key)
+        {
+            p_register.SetValue(p_key, _stacks.Select(x => x.Scheme.ElementID).ToArray());
+            p_register.SetValue(p_key + 1, _stacks.Select(x => x.Amount).ToArray());
+        }
+
+        public void Load(ILoadRegisterController p_register, uint p_key, IDatabasesContainer p_databases)
+        {
+            UintID[] ids = p_register.GetValue<UintID[]>(p_key);
+            int[] amounts = p_register.GetValue<int[]>(p_key + 1);
+            _stacks.Clear();
+            for (int i = 0; i < ids.Length; i++)
+                Add(p_databases.GetDatabaseElement<ItemSchemeSO>(ids[i]), amounts[i]);
+            OnInventoryUpdate?.Invoke();
+        }
     }
 
     /// <summary>

@@ -156,8 +156,10 @@ namespace ElleLia.VF.Settlement.Logic
         {
         }
 
+        // The chest under keys 1 and 2; the child part in a runtime register under key 0.
         public void Save(ISaveRegisterController p_register)
         {
+            Chest.Inventory.Save(p_register, 1);
             string id = GetChildSaveRegisterID();
             if (id == null)
                 return;
@@ -168,6 +170,7 @@ namespace ElleLia.VF.Settlement.Logic
 
         public void Load(ILoadRegisterController p_register)
         {
+            Chest.Inventory.Load(p_register, 1, Container.Scene.Project.Databases);
             if (GetChildSaveRegisterID() == null)
                 return;
             Guid child = p_register.GetValue<Guid>(0, true);
