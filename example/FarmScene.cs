@@ -113,7 +113,7 @@ namespace ElleLia.VF.Breeding.Example
                 Ages[p_name] = Element<AnimalAgeSO>($"{p_name}_SO").Set("_name", Text(p_name)).Set("_spawnAgeInDays", p_spawnDays)
                     .Set("_time", new TimeReference(p_days, 0, 0)).Set("_ageFlags", p_flags).Set("_nextAgeDefinition", p_next).Set("_useAgeModifier", p_modifier);
             AnimalAgeSO old = Age("Old", 3000, 2, AnimalAgeFlags.CanSlaughter | AnimalAgeFlags.NaturalDeath, null);
-            AnimalAgeSO adult = Age("Adult", 700, 30, AnimalAgeFlags.CanSlaughter | AnimalAgeFlags.CanReproduce, old, true);
+            AnimalAgeSO adult = Age("Adult", 700, 3, AnimalAgeFlags.CanSlaughter | AnimalAgeFlags.CanReproduce, old, true);
             AnimalAgeSO young = Age("Young", 20, 2, 0, adult);
             AnimalAgeSO swarm = Age("Swarm", 1, 1000, 0, null);
 
@@ -124,10 +124,10 @@ namespace ElleLia.VF.Breeding.Example
                 Schemes[p_name] = Element<AnimalSchemeSO>($"Animal_{p_name.Replace(' ', '_')}_Scheme").Set("_name", Text(p_name)).Set("_icon", Icon(p_name))
                     .Set("_gender", p_gender).Set("_ageDefinition", p_age).Set("_purchaseValue", p_price).Set("_sellValue", p_sell)
                     .Set("_feedAmount", p_feed).Set("_requiresFeeding", p_feed > 0).Set("_hungryDaysBeforeDie", 2)
-                    .Set("_feedInterval", new TimeReference(0, 6, 0)).Set("_renewableResources", p_produce).Set("_renewableInterval", new TimeReference(0, 8, 0))
+                    .Set("_feedInterval", new TimeReference(0, 12, 0)).Set("_renewableResources", p_produce).Set("_renewableInterval", new TimeReference(0, 8, 0))
                     .Set("_nonrenewableResources", p_yield).Set("_reproductionInterval", new TimeReference(2, 0, 0)).Set("_childAnimals", new List<AnimalSchemeSO>());
-            AnimalSchemeSO cow = Scheme("Cow", Gender.Female, adult, 100, 60, 2, new[] { new ItemReference(milk, new Vector2Int(2, 4)) }, new[] { new ItemReference(meat, 12) });
-            AnimalSchemeSO bull = Scheme("Bull", Gender.Male, adult, 150, 90, 3, new ItemReference[0], new[] { new ItemReference(meat, 20) });
+            AnimalSchemeSO cow = Scheme("Cow", Gender.Female, adult, 100, 60, 1, new[] { new ItemReference(milk, new Vector2Int(2, 4)) }, new[] { new ItemReference(meat, 12) });
+            AnimalSchemeSO bull = Scheme("Bull", Gender.Male, adult, 150, 90, 1, new ItemReference[0], new[] { new ItemReference(meat, 20) });
             AnimalSchemeSO calfMale = Scheme("Bull Calf", Gender.Male, young, 40, 25, 1, new ItemReference[0], new[] { new ItemReference(meat, 4) });
             AnimalSchemeSO calfFemale = Scheme("Heifer Calf", Gender.Female, young, 45, 25, 1, new ItemReference[0], new[] { new ItemReference(meat, 4) });
             AnimalSchemeSO bees = Scheme("Bees", Gender.Male, swarm, 80, 40, 0, new[] { new ItemReference(honey, new Vector2Int(1, 3)) }, new ItemReference[0]);

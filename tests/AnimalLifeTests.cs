@@ -42,6 +42,7 @@ namespace ElleLia.VF.Breeding.Tests
             var removed = new List<(IAnimalObjectManager, AnimalRemoveFlag)>();
             scene.Breeding.OnAnimalRemoved += (p_animal, p_flag) => removed.Add((p_animal, p_flag));
             HireTwo(scene);
+            scene.Schemes["Cow"].Set("_feedAmount", 2).Set("_feedInterval", new TimeReference(0, 6, 0));
             IAnimalObjectManager cow = Buy(scene, "Cow");
             scene.Feeder.AddFeed(2);
 
@@ -145,7 +146,7 @@ namespace ElleLia.VF.Breeding.Tests
             FarmScene scene = FarmScene.Build();
             var created = new List<(IAnimalObjectManager, AnimalCreateFlag)>();
             scene.Breeding.OnAnimalCreated += (p_animal, p_flag) => created.Add((p_animal, p_flag));
-            scene.Schemes["Cow"].Set("_baseReproductionChance", 1f);
+            scene.Ages["Adult"].Set("_time", new TimeReference(30, 0, 0));
             scene.Feeder.AddFeed(1000);
             Buy(scene, "Cow");
 

@@ -3,6 +3,7 @@ using System.Linq;
 using ElleLia.VF.Breeding.Data;
 using ElleLia.VF.Breeding.Example;
 using ElleLia.VF.Breeding.Logic;
+using ElleLia.VF.DateTime.Data;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +18,8 @@ namespace ElleLia.VF.Breeding.Tests
         {
             var host = new Host(TextWriter.Null);
             FarmScene scene = host.Scene;
+            scene.Schemes["Cow"].Set("_feedAmount", 2).Set("_feedInterval", new TimeReference(0, 6, 0));
+            scene.Schemes["Bull"].Set("_feedAmount", 3).Set("_feedInterval", new TimeReference(0, 6, 0));
             IAnimalObjectManager bull = scene.Cowshed.CreateAnimal(scene.Schemes["Bull"], AnimalCreateFlag.Bought);
             scene.Cowshed.CreateAnimal(scene.Schemes["Cow"], AnimalCreateFlag.Bought);
             scene.RunFrame();
