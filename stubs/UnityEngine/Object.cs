@@ -412,7 +412,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    bool serialized = (field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized;
+                    bool serialized = (field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsDefined(typeof(NonSerializedAttribute));
                     if (!serialized || typeof(Delegate).IsAssignableFrom(field.FieldType))
                     {
                         continue;
@@ -454,7 +454,7 @@ namespace UnityEngine
             }
 
             Type valueType = p_value.GetType();
-            if (valueType.IsClass && valueType.IsSerializable && !valueType.IsPrimitive)
+            if (valueType.IsClass && valueType.IsDefined(typeof(SerializableAttribute)))
             {
                 object copy = Activator.CreateInstance(valueType, true);
                 CopyFields(p_value, copy, p_map);
