@@ -74,7 +74,7 @@ namespace ElleLia.VF.Breeding.Example
         private HusbandryUIController _husbandryPanel;
         private uint _nextID = 1000;
 
-        public PanelController OpenPanel => Panels.Panels.FirstOrDefault(x => x.IsActive);
+        public PanelController OpenPanel => Panels.OpenPanel;
 
         /// <summary>
         /// Builds, loads and starts the scene; with a file, the saved game is loaded into it.

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using ElleLia.Core.UI.Data;
 using ElleLia.Core.UI.Logic;
+using ElleLia.VF.DateTime.Logic;
 using ElleLia.VF.Interaction.Logic;
 using ElleLia.VF.Items.Data;
 using ElleLia.VF.Items.Logic;
@@ -235,8 +236,8 @@ namespace ElleLia.VF.Breeding.Example
 
         private void SayTime()
         {
-            ulong total = Scene.Clock.Day.TotalGameMinutes;
-            Say($"Day {total / 1440 + 1}, {total / 60 % 24:00}:{total % 60:00}");
+            GameDay day = Scene.Clock.Day;
+            Say($"Day {day.DayIndex + 1}, {day.Hour:00}:{day.Minute:00}");
         }
 
         private void Say(string p_line) => _output.WriteLine(p_line);
