@@ -1,11 +1,11 @@
-// Stand-in for the Wwise Unity integration: sound events that only count their posts, nothing is heard.
+// Stand-in for the Wwise Unity integration: sound events that are posted but never heard.
 using System;
 using UnityEngine;
 
 namespace AK.Wwise
 {
     /// <summary>
-    /// A named sound event; Post records the call instead of playing it.
+    /// A named sound event; posting it plays nothing.
     /// </summary>
     [Serializable]
     public class Event
@@ -21,22 +21,11 @@ namespace AK.Wwise
             Name = p_name;
         }
 
-        public int PostCount { get; private set; }
-        public GameObject LastEmitter { get; private set; }
-
         /// <summary>
-        /// Returns a playing id, 0 when there is no emitter (as the engine refuses the post).
+        /// Nothing is heard here.
         /// </summary>
-        public uint Post(GameObject p_gameObject)
+        public void Post(GameObject p_gameObject)
         {
-            if (p_gameObject == null)
-            {
-                return 0;
-            }
-
-            PostCount++;
-            LastEmitter = p_gameObject;
-            return (uint)PostCount;
         }
 
         public override string ToString() => Name;

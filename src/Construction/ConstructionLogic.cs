@@ -125,10 +125,9 @@ namespace ElleLia.VF.Construction.Logic
     /// <summary>
     /// Construction state of one building; becoming Built builds its functional objects. Saves its state and upgrades.
     /// </summary>
-    public class ConstructionObjectManager : LogicManager<IObjectContainer>, IConstruction, IInitializeElement, IDisposeElement, ISavableObjectManager
+    public class ConstructionObjectManager : LogicManager<IObjectContainer>, IConstruction, IDisposeElement, ISavableObjectManager
     {
         private readonly List<Action<UpgradeDefinitionSO>> _upgradeListeners = new();
-        private IConstructionSceneManager _sceneManager;
 
         public ConstructionState State { get; private set; }
         public ConstructionSite Site { get; }
@@ -148,15 +147,8 @@ namespace ElleLia.VF.Construction.Logic
                 element.Construction = this;
         }
 
-        public void InitializeElement()
-        {
-            _sceneManager = Container.Scene.GetElement<IConstructionSceneManager>();
-            _sceneManager?.AddConstruction(this);
-        }
-
         public void DisposeElement()
         {
-            _sceneManager?.RemoveConstruction(this);
             _upgradeListeners.Clear();
             OnStateChanged = null;
             OnFunctionalObjectBuilt = null;
@@ -236,37 +228,22 @@ namespace ElleLia.VF.Construction.Logic
     }
 
     /// <summary>
-    /// The scene's constructions; upgrades are paid here from the bulk material stock.
+    /// Builds upgrades, paid from the bulk material stock.
     /// </summary>
     public interface IConstructionSceneManager : ILogicManager<ISceneContainer>
     {
-        IReadOnlyList<IConstruction> Constructions { get; }
-        void AddConstruction(IConstruction p_construction);
-        void RemoveConstruction(IConstruction p_construction);
         bool CanAfford(ConstructionStageElement p_element);
         bool TryBuildUpgrade(ConstructionStageElement p_element);
     }
 
     /// <summary>
-    /// Keeps the constructions and builds upgrades when the stock covers their cost (no stock manager: only free ones).
+    /// Builds upgrades when the stock covers their cost (no stock manager: only free ones).
     /// </summary>
     public class ConstructionSceneManager : LogicManager<ISceneContainer>, IConstructionSceneManager
     {
-        private readonly List<IConstruction> _constructions = new();
-
-        public IReadOnlyList<IConstruction> Constructions => _constructions;
-
         public ConstructionSceneManager(ISceneContainer p_container) : base(p_container)
         {
         }
-
-        public void AddConstruction(IConstruction p_construction)
-        {
-            if (!_constructions.Contains(p_construction))
-                _constructions.Add(p_construction);
-        }
-
-        public void RemoveConstruction(IConstruction p_construction) => _constructions.Remove(p_construction);
 
         public bool CanAfford(ConstructionStageElement p_element)
         {

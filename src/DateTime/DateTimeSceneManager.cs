@@ -46,8 +46,6 @@ namespace ElleLia.VF.DateTime.Logic
         internal void RaiseDayEnd() => OnDayEnd?.Invoke();
     }
 
-    public enum Season { Spring, Summer, Autumn, Winter }
-
     /// <summary>
     /// Seasons of DaysPerSeason days each, in turn; OnSeasonChanged runs at the day end that starts
     /// a new one.
@@ -59,7 +57,6 @@ namespace ElleLia.VF.DateTime.Logic
         public event Action OnSeasonChanged;
 
         public int DaysPerSeason { get; set; } = 28;
-        public Season Season => (Season)(int)(_day.DayIndex / (ulong)Math.Max(1, DaysPerSeason) % 4);
 
         internal GameCalendar(GameDay p_day)
         {

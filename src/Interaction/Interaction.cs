@@ -64,7 +64,6 @@ namespace ElleLia.VF.Interaction.Logic
     {
         event Action<IInteractableObjectManager, RaycastHit> OnStartInteraction;
         event Action<IInteractableObjectManager, RaycastHit> OnLookAt;
-        IInteractableObjectManager LookedAt { get; }
         void LookAt(IInteractableObjectManager p_interactable, RaycastHit p_hit = default);
         bool TryInteract(IInteractableObjectManager p_interactable, RaycastHit p_hit = default);
     }
@@ -79,7 +78,6 @@ namespace ElleLia.VF.Interaction.Logic
         public event Action<IInteractableObjectManager, RaycastHit> OnLookAt;
 
         public Interaction CurrentInteraction { get; private set; }
-        public IInteractableObjectManager LookedAt { get; private set; }
 
         public InteractionPlayerManager(IObjectContainer p_container) : base(p_container)
         {
@@ -90,8 +88,7 @@ namespace ElleLia.VF.Interaction.Logic
         /// </summary>
         public void LookAt(IInteractableObjectManager p_interactable, RaycastHit p_hit = default)
         {
-            LookedAt = p_interactable != null && p_interactable.CanBeSelected ? p_interactable : null;
-            OnLookAt?.Invoke(LookedAt, p_hit);
+            OnLookAt?.Invoke(p_interactable != null && p_interactable.CanBeSelected ? p_interactable : null, p_hit);
         }
 
         public bool TryInteract(IInteractableObjectManager p_interactable, RaycastHit p_hit = default)

@@ -96,7 +96,6 @@ namespace ElleLia.VF.Items.Logic
     /// </summary>
     public interface IStoragesManager : ILogicManager<ISceneContainer>
     {
-        IReadOnlyList<Inventory> Storages { get; }
         void AddStorage(Inventory p_storage);
         void RemoveStorage(Inventory p_storage);
         ItemStack GetStack(ItemSchemeSO p_scheme);
@@ -108,8 +107,6 @@ namespace ElleLia.VF.Items.Logic
     public class StoragesManager : LogicManager<ISceneContainer>, IStoragesManager
     {
         private readonly List<Inventory> _storages = new();
-
-        public IReadOnlyList<Inventory> Storages => _storages;
 
         public StoragesManager(ISceneContainer p_container) : base(p_container)
         {

@@ -37,8 +37,6 @@ namespace ElleLia.VF.Settlement.Logic
         public IReadOnlyList<WorkplaceAiManager> Settlers => _settlers;
         public int MaxAmount => _config.SettlersMaxAmount;
 
-        public event Action OnSettlersChanged;
-
         public SettlersController(IProductionBuildingManager p_building, ProductionObjectConfigSO p_config)
         {
             _building = p_building;
@@ -53,7 +51,6 @@ namespace ElleLia.VF.Settlement.Logic
             p_settler.Workplace?.SettlersController.RemoveSettler(p_settler);
             _settlers.Add(p_settler);
             p_settler.SetWorkplace(_building);
-            OnSettlersChanged?.Invoke();
             return true;
         }
 
@@ -62,7 +59,6 @@ namespace ElleLia.VF.Settlement.Logic
             if (!_settlers.Remove(p_settler))
                 return false;
             p_settler.SetWorkplace(null);
-            OnSettlersChanged?.Invoke();
             return true;
         }
     }

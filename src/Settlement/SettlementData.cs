@@ -17,7 +17,7 @@ namespace ElleLia.VF.Settlement.Data
     }
 
     /// <summary>
-    /// A skill of settlers: level 1 at no points, one more per PointsPerLevel, up to MaxLevel.
+    /// A skill of settlers: level 1 at no points, one more per _pointsPerLevel points, up to _maxLevel.
     /// </summary>
     [CreateAssetMenu(menuName = "Definitions/Settlement/Settler Attribute")]
     public class SettlerAttributeDefinitionSO : DatabaseElementSO
@@ -27,8 +27,6 @@ namespace ElleLia.VF.Settlement.Data
         [SerializeField] private int _maxLevel = 10;
 
         public string Name => _name;
-        public float PointsPerLevel => _pointsPerLevel;
-        public int MaxLevel => _maxLevel;
 
         public int GetLevel(float p_points) => Math.Clamp(1 + (int)Math.Floor(p_points / Math.Max(_pointsPerLevel, 0.0001f)), 1, Math.Max(1, _maxLevel));
     }

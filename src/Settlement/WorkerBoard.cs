@@ -78,7 +78,6 @@ namespace ElleLia.VF.Settlement.Presentation
 
         public Button ToggleArrow => _toggleArrow;
         public IReadOnlyList<SettlerAttributeDefinitionSO> SortAttributeOrder => _sortAttributeOrder;
-        public bool IsContentShown => _content == null || _content.activeSelf;
 
         public void ToggleContent()
         {

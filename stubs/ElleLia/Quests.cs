@@ -61,12 +61,6 @@ namespace ElleLia.Core.Quests.Logic
             }
         }
 
-        public void ResetNode()
-        {
-            IsProcessed = false;
-            ResetData();
-        }
-
         public abstract string GetObjectiveText();
 
         protected virtual void OnInitialize(IObjectContainer p_playerContainer) { }
@@ -115,8 +109,6 @@ namespace ElleLia.Core.Quests.Logic
             p_node.Initialize(Container);
             p_node.Enable();
         }
-
-        public bool IsProcessed(QuestNode p_node) => p_node.IsProcessed;
 
         public void DisposeElement()
         {

@@ -156,30 +156,15 @@ namespace ElleLia.Core.UI.Data
 namespace ElleLia.Core.UI.Logic
 {
     /// <summary>
-    /// Raises OnEntered and OnExited when the pointer enters or leaves its object; the host hovers by
-    /// Enter and Exit.
+    /// Raises OnEntered and OnExited when the pointer enters or leaves its object.
     /// </summary>
     public class PointerElement : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
         public event Action<PointerElement> OnEntered;
         public event Action<PointerElement> OnExited;
 
-        public bool IsHovered { get; private set; }
-
-        public void Enter()
-        {
-            IsHovered = true;
-            OnEntered?.Invoke(this);
-        }
-
-        public void Exit()
-        {
-            IsHovered = false;
-            OnExited?.Invoke(this);
-        }
-
-        public void OnPointerEnter(PointerEventData eventData) => Enter();
-        public void OnPointerExit(PointerEventData eventData) => Exit();
+        public void OnPointerEnter(PointerEventData eventData) => OnEntered?.Invoke(this);
+        public void OnPointerExit(PointerEventData eventData) => OnExited?.Invoke(this);
     }
 
     /// <summary>
@@ -194,7 +179,6 @@ namespace ElleLia.Core.UI.Logic
         }
 
         public TooltipReferences TooltipReferences { get; }
-        public bool IsShown => TooltipReferences.Transform.gameObject.activeSelf;
 
         /// <summary>
         /// There is no mouse here, so the tooltip shows where it stands.
