@@ -70,6 +70,23 @@ namespace ElleLia.VF.Breeding.Tests
         }
 
         [Fact]
+        public void Feeding_AMealEndsHunger_SoMissesCountAgainFromTheStart()
+        {
+            FarmScene scene = FarmScene.Build();
+            scene.Schemes["Cow"].Set("_feedAmount", 2).Set("_feedInterval", new TimeReference(0, 6, 0));
+            Buy(scene, "Cow");
+
+            // Missed at 14:00, fed at 20:00, missed at 02:00 and 08:00: one further miss so far.
+            scene.Clock.Wait(360);
+            scene.Feeder.AddFeed(2);
+            scene.Clock.Wait(1080);
+            Assert.Equal(0, scene.Feeder.CurrentAmount);
+            Assert.Single(scene.Cowshed.Animals);
+            scene.Clock.Wait(360);
+            Assert.Empty(scene.Cowshed.Animals);
+        }
+
+        [Fact]
         public void Ageing_TakesNextAgeAfterItsTime_CountsDays_AndDiesAtNaturalDeathAge()
         {
             FarmScene scene = FarmScene.Build();
@@ -178,6 +195,20 @@ namespace ElleLia.VF.Breeding.Tests
 
             Assert.Equal("Old", scene.Cowshed.Animals[0].CurrentAge.Name);
             Assert.Equal(2, scene.Cowshed.Animals.Count);
+        }
+
+        [Fact]
+        public void Breeding_AMaleGrowingIntoAReproducingAgeBearsNoChild()
+        {
+            FarmScene scene = FarmScene.Build();
+            scene.Schemes["Bull Calf"].Set("_baseReproductionChance", 1f).Set("_minReproductionChance", 1f).ChildAnimals.Add(scene.Schemes["Bull Calf"]);
+            scene.Feeder.AddFeed(1000);
+            Buy(scene, "Bull Calf");
+
+            // Adult after two days, and two days more would be its reproduction interval.
+            scene.Clock.Wait(2 * 2880);
+
+            Assert.Same(scene.Ages["Adult"], Assert.Single(scene.Cowshed.Animals).CurrentAge);
         }
     }
 }

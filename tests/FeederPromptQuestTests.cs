@@ -56,6 +56,7 @@ namespace ElleLia.VF.Breeding.Tests
             string stepped = Run("click Decrease_Arrow", "show");
 
             Assert.Contains("Slider: 0 of 0..12", atMin);
+            Assert.Contains("Final_Amount_Text: 0\n", atMin.Replace("\r", ""));
             Assert.Contains("Slider: 12 of 0..12", atMax);
             Assert.Contains("Final_Amount_Text: 12 (+12)", atMax);
             Assert.Contains("Final_Amount_Text: 11 (+11)", stepped);
@@ -154,6 +155,15 @@ namespace ElleLia.VF.Breeding.Tests
 
             Assert.False(node.IsProcessed);
 
+            // Two feeder interactions, then the node is disabled: no subscription is left behind.
+            Run("use feeder", "escape", "use feeder", "escape");
+            node.Disable();
+            _scene.Feeder.AddFeed(2);
+
+            Assert.False(node.IsProcessed);
+
+            node.Enable();
+            Run("use feeder", "escape");
             _scene.Feeder.AddFeed(2);
 
             Assert.True(node.IsProcessed);

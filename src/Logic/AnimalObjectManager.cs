@@ -106,7 +106,7 @@ namespace ElleLia.VF.Breeding.Logic
         public void RefreshRenewalTimerMultiplier()
         {
             float multiplier = OnGetResourcesRenewalTimerMultiplier?.Invoke() ?? 1f;
-            _resourcesRenewalTimer.SetTimeMultiplier(multiplier);
+            _resourcesRenewalTimer.SetTimeMultiplier(multiplier * _breedingManager.GetAnimalsResourcesTimeModifier());
             
             LogDebug($"Resource renewal timer has been updated with {multiplier} time multiplier!");
         }
@@ -177,6 +177,12 @@ namespace ElleLia.VF.Breeding.Logic
                     OnDied?.Invoke(this);
                 }
             }
+            else
+            {
+                // A meal ends the hunger, so later misses count from the start again.
+                _isHungry = false;
+                _hungryDays = 0;
+            }
             
             CreateFeedTimer();
         }
@@ -235,8 +241,9 @@ namespace ElleLia.VF.Breeding.Logic
                 return;
             }
             
-            // The timer is created only when the next age gains the reproduction ability.
-            if (!_currentAge.CanReproduce && _currentAge.NextAge.CanReproduce)
+            // The timer is created only when the next age gains the reproduction ability, and only
+            // for an animal that can be pregnant.
+            if (!_currentAge.CanReproduce && _currentAge.NextAge.CanReproduce && _data.Scheme.CanBePregnant)
             {
                 CreateReproductionTimer();
             }

@@ -59,8 +59,12 @@ namespace ElleLia.VF.Breeding.Logic
             if (p_interactable is not IHusbandryFeederObjectManager feeder)
                 return;
 
-            // Each matching interaction adds another subscription; only the last feeder is kept
-            // for removal on disable.
+            // Only the last feeder stays subscribed, so disable removes the one subscription left.
+            if (_feederObjectManager != null)
+            {
+                _feederObjectManager.OnFeedValueChanged -= FeedValueChangedHandler;
+            }
+
             _feederObjectManager = feeder;
             _feederObjectManager.OnFeedValueChanged += FeedValueChangedHandler;
         }

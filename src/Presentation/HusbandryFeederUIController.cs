@@ -149,8 +149,8 @@ namespace ElleLia.VF.Breeding.Presentation
         private void SetupElements()
         {
             // Removed before the slider is reset so that setting its range and value does not fire
-            // the handler; the handler is added back before SetupSlider, so the reset to 0 still
-            // refreshes the final amount text.
+            // the handler; the handler is added back before SetupSlider, which refreshes the final
+            // amount text itself.
             _amountSlider.onValueChanged.RemoveListener(SliderValueChangedHandler);
 
             ItemSchemeSO requiredItemScheme = _feederObjectManager.Data.FeedItem.ItemReference.ItemScheme;
@@ -175,6 +175,8 @@ namespace ElleLia.VF.Breeding.Presentation
             _amountSlider.minValue = 0;
             _amountSlider.maxValue = p_amount;
             _amountSlider.value = 0;
+            // A slider already at 0 raises no change, so the final amount text is refreshed here.
+            SliderValueChangedHandler(_amountSlider.value);
 
             _maxSliderText.text = p_amount.ToString();
         }

@@ -33,6 +33,10 @@ namespace ElleLia.VF.Breeding.Presentation
 
 		internal void UpdateValues(Sprite p_icon, int p_amount, Color p_color)
 		{
+			// Undoes Hide, so an item hidden for an apiary shows again.
+			_iconFrame.gameObject.SetActive(true);
+			_iconImage.gameObject.SetActive(true);
+			_amountText.gameObject.SetActive(true);
 			_iconImage.sprite = p_icon;
 			_amountText.text = p_amount.ToString();
 			_amountText.color = p_color;
