@@ -54,7 +54,7 @@ namespace ElleLia.VF.Interaction.Logic
         bool CanBeSelected { get; }
         event Action OnInteractableUpdate;
         void AssignToInteraction();
-        bool TryCreateInteraction(IInteractionObjectManager p_insitgator, RaycastHit p_hitData, out Interaction p_interaction);
+        bool TryCreateInteraction(IInteractionObjectManager p_instigator, RaycastHit p_hitData, out Interaction p_interaction);
     }
 
     /// <summary>

@@ -70,10 +70,10 @@ namespace ElleLia.VF.Breeding.Logic
         // ----------------------------
         // Interaction Registry
         // ----------------------------
-        public bool TryCreateInteraction(IInteractionObjectManager p_insitgator, RaycastHit p_hitData, out Interaction.Logic.Interaction p_interaction)
+        public bool TryCreateInteraction(IInteractionObjectManager p_instigator, RaycastHit p_hitData, out Interaction.Logic.Interaction p_interaction)
         {
             // Every call replaces the stored interaction and always succeeds.
-            _interaction = new FeederInteraction(p_insitgator, this);
+            _interaction = new FeederInteraction(p_instigator, this);
             p_interaction = _interaction;
             return true;
         }

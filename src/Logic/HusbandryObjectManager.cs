@@ -186,7 +186,7 @@ namespace ElleLia.VF.Breeding.Logic
             // The timer keeps leftover minutes between calls, so partial intervals carry over and
             // are saved.
             _experienceTimer += p_minutes;
-            var Exp = _workSceneConfig.HusbandryExpPerInterval * _workSceneConfig.GetExpMultiplierForHusbandry(_construction);
+            var experience = _workSceneConfig.HusbandryExpPerInterval * _workSceneConfig.GetExpMultiplierForHusbandry(_construction);
             // Grants experience once per full interval; a single call can cover several intervals.
             while (_experienceTimer >= _workSceneConfig.HusbandryExpInterval.TotalMinutes)
             {
@@ -197,7 +197,7 @@ namespace ElleLia.VF.Breeding.Logic
                     // at a full share. Example: interval 60, hired 30 minutes ago, factor 0.5.
                     var factor = (float)(_dateTimeSceneManager.Day.TotalGameMinutes - settler.BecomingEmployeeMinute) / (float)_workSceneConfig.HusbandryExpInterval.TotalMinutes;
                     factor = Mathf.Min(factor, 1f);
-                    settler.Settler.Attributes.AddAttributePoint(SettlersProfession.Attribiute, Exp * factor);
+                    settler.Settler.Attributes.AddAttributePoint(SettlersProfession.Attribiute, experience * factor);
                 }
             }
         }
@@ -237,9 +237,9 @@ namespace ElleLia.VF.Breeding.Logic
         protected override void StateChangedHandler(IConstruction p_construction)
         {
             base.StateChangedHandler(p_construction);
-            foreach (var func in p_construction.Site.FunctionalObjects)
+            foreach (var functionalObject in p_construction.Site.FunctionalObjects)
             {
-                foreach (var interactable in func.Interactables)
+                foreach (var interactable in functionalObject.Interactables)
                 {
                     AssignFunctionalObject(interactable.Container);
                 }
@@ -339,9 +339,9 @@ namespace ElleLia.VF.Breeding.Logic
             // The NavMeshAgent is disabled before the teleport so it does not snap the animal back
             // onto the navmesh.
             var go = animal.Container.GameObject;
-            var el = go.GetComponent<NavMeshAgent>();
-            if (el)
-                el.enabled = false;
+            var agent = go.GetComponent<NavMeshAgent>();
+            if (agent)
+                agent.enabled = false;
             go.transform.SetPositionAndRotation(spawner.Transform.position, spawner.Transform.rotation);
 
 

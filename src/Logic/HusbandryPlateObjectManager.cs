@@ -72,9 +72,9 @@ namespace ElleLia.VF.Breeding.Logic
         /// <summary>
         /// Always succeeds and keeps the most recently created interaction.
         /// </summary>
-        public bool TryCreateInteraction(IInteractionObjectManager p_insitgator, RaycastHit p_hitData, out VF.Interaction.Logic.Interaction p_interaction)
+        public bool TryCreateInteraction(IInteractionObjectManager p_instigator, RaycastHit p_hitData, out VF.Interaction.Logic.Interaction p_interaction)
         {
-            _interaction = new PlateInteraction(p_insitgator, this);
+            _interaction = new PlateInteraction(p_instigator, this);
             p_interaction = _interaction;
             return true;
         }

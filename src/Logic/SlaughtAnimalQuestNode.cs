@@ -43,10 +43,10 @@ namespace ElleLia.VF.Breeding.Logic
             _counter = 0;
         }
 
-        private void AnimalRemovedHandler(IAnimalObjectManager p_animalManager, AnimalRemoveFlag p_creationFlag)
+        private void AnimalRemovedHandler(IAnimalObjectManager p_animalManager, AnimalRemoveFlag p_removeFlag)
         {
             // Deaths, sales and plain removals are ignored; only slaughter counts.
-            if (p_creationFlag != AnimalRemoveFlag.Slaught)
+            if (p_removeFlag != AnimalRemoveFlag.Slaught)
                 return;
 
             // Scheme match is by asset reference.

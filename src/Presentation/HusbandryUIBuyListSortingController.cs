@@ -92,9 +92,9 @@ namespace ElleLia.VF.Breeding.Presentation
             _currentSortingType = p_sortingType;
             clampedIndex = Mathf.Clamp((int)_currentSortingType, 0, _labels.Length - 1);
             
-            Vector3 arrowTransform = _labels[clampedIndex].Arrow.transform.localScale;
+            Vector3 arrowScale = _labels[clampedIndex].Arrow.transform.localScale;
             // Y scale is reset to 1 so a previously flipped arrow starts pointing the default way.
-            _labels[clampedIndex].Arrow.transform.localScale = new Vector3(arrowTransform.x, 1f, arrowTransform.z);
+            _labels[clampedIndex].Arrow.transform.localScale = new Vector3(arrowScale.x, 1f, arrowScale.z);
             _labels[clampedIndex].Arrow.gameObject.SetActive(true);
 
             UpdateSlotsWithCurrentSorting();
@@ -135,9 +135,9 @@ namespace ElleLia.VF.Breeding.Presentation
         {
             int clampedIndex = Mathf.Clamp((int)_currentSortingType, 0, _labels.Length - 1);
             
-            Vector3 arrowTransform = _labels[clampedIndex].Arrow.transform.localScale;
+            Vector3 arrowScale = _labels[clampedIndex].Arrow.transform.localScale;
             // Flipping Y mirrors the arrow; two calls bring it back to the original direction.
-            _labels[clampedIndex].Arrow.transform.localScale = new Vector3(arrowTransform.x, -arrowTransform.y, arrowTransform.z);
+            _labels[clampedIndex].Arrow.transform.localScale = new Vector3(arrowScale.x, -arrowScale.y, arrowScale.z);
         }
 
         private struct SortingLabel

@@ -414,11 +414,11 @@ namespace ElleLia.VF.Breeding.Presentation
 
             // The buy list and the summary both read PurcharseAnimals, so the summary always shows
             // one animal icon per purchasable scheme, in the same order as the buy list.
-            AnimalSchemeSO[] purchasedAnimals =
+            AnimalSchemeSO[] purchasableAnimals =
                 (_husbandryObjectManager as HusbandryObjectManager).Config.PurcharseAnimals;
-            for (int index = 0; index < purchasedAnimals.Length; index++)
+            for (int index = 0; index < purchasableAnimals.Length; index++)
             {
-                AnimalSchemeSO scheme = purchasedAnimals[index];
+                AnimalSchemeSO scheme = purchasableAnimals[index];
                 HusbandryUIBuyListItem component = _buyListContainer
                     .AddRuntimeElement().GetComponent<HusbandryUIBuyListItem>();
 
@@ -450,10 +450,10 @@ namespace ElleLia.VF.Breeding.Presentation
             _summaryContainer.DestroyAllRuntimeElements();
 
             HusbandryObjectManager manager = _husbandryObjectManager as HusbandryObjectManager;
-            AnimalSchemeSO[] purchasedAnimals = manager.Config.PurcharseAnimals;
-            for (int index = 0; index < purchasedAnimals.Length; index++)
+            AnimalSchemeSO[] purchasableAnimals = manager.Config.PurcharseAnimals;
+            for (int index = 0; index < purchasableAnimals.Length; index++)
             {
-                AnimalSchemeSO scheme = purchasedAnimals[index];
+                AnimalSchemeSO scheme = purchasableAnimals[index];
                 HusbandryUISummaryItemController item = _summaryContainer
                     .AddRuntimeElement().GetComponent<HusbandryUISummaryItemController>();
 

@@ -17,9 +17,9 @@ namespace ElleLia.VF.Breeding.Presentation
         private IInteractionSceneManager _interactionSceneManager;
         private InteractionDefinitionSO _interactionDefinition;
         
-        private TextMeshProUGUI _lootableName;
+        private TextMeshProUGUI _objectNameText;
         private TextMeshProUGUI _inputText;
-        private TextMeshProUGUI _lootAction;
+        private TextMeshProUGUI _actionText;
 
         public HusbandryUISubcontroller() { }
 
@@ -39,17 +39,17 @@ namespace ElleLia.VF.Breeding.Presentation
             
             // Reference names must match those set on the UI element, or these lookups come back
             // without a text.
-            _lootableName = p_uiElement.GetReference<TextMeshProUGUI>("Object Name");
+            _objectNameText = p_uiElement.GetReference<TextMeshProUGUI>("Object Name");
             _inputText = p_uiElement.GetReference<TextMeshProUGUI>("Input Text");
-            _lootAction = p_uiElement.GetReference<TextMeshProUGUI>("Action Text");
+            _actionText = p_uiElement.GetReference<TextMeshProUGUI>("Action Text");
         }
         
         public void Setup(IInteractableObjectManager p_interactable, RaycastHit p_raycastHit)
         {
-            _lootableName.text = p_interactable.InteractableName;
+            _objectNameText.text = p_interactable.InteractableName;
             _inputText.text = _interactionSceneManager.GetInputBindingString(_interactionDefinition.Input);
             // Always shows the first interaction text, whichever object is targeted.
-            _lootAction.text = _interactionDefinition.GetInteractionText(0);
+            _actionText.text = _interactionDefinition.GetInteractionText(0);
         }
         
         public void Disable() { } 

@@ -20,31 +20,31 @@ namespace ElleLia.VF.Breeding.Presentation
 		private InteractionDefinitionSO _interactionDefinition;
 		private IInteractionSceneManager _interactionSceneManager;
 		
-		private TextMeshProUGUI _lootableName;
+		private TextMeshProUGUI _objectNameText;
 		private TextMeshProUGUI _inputText;
-		private TextMeshProUGUI _lootAction;
+		private TextMeshProUGUI _actionText;
 		
 		public void Initialize(UiElement p_uiElement, ISceneContainer p_container)
 		{
 			// Initialize must run before Setup, because Setup reads the definition, the scene
 			// manager and all three text references resolved here.
-			var idb = p_container.Project.Databases.GetElement<InteractionsDatabaseSO>();
-			_interactionDefinition = idb.GetElementByID(InteractionDefinitionID);
+			var interactionsDatabase = p_container.Project.Databases.GetElement<InteractionsDatabaseSO>();
+			_interactionDefinition = interactionsDatabase.GetElementByID(InteractionDefinitionID);
 			_interactionSceneManager = p_container.GetElement<IInteractionSceneManager>();
 			
 			// These names must match the reference keys on the UI element, or the fields stay
 			// unresolved and Setup fails.
-			_lootableName = p_uiElement.GetReference<TextMeshProUGUI>("Object Name");
+			_objectNameText = p_uiElement.GetReference<TextMeshProUGUI>("Object Name");
 			_inputText = p_uiElement.GetReference<TextMeshProUGUI>("Input Text");
-			_lootAction = p_uiElement.GetReference<TextMeshProUGUI>("Action Text");
+			_actionText = p_uiElement.GetReference<TextMeshProUGUI>("Action Text");
 		}
 
 		public void Setup(IInteractableObjectManager p_interactable, RaycastHit p_raycastHit)
 		{
-			_lootableName.text = p_interactable.InteractableName;
+			_objectNameText.text = p_interactable.InteractableName;
 			_inputText.text = _interactionSceneManager.GetInputBindingString(_interactionDefinition.Input);
 			// Always shows the definition's first interaction text, whatever the raycast hit.
-			_lootAction.text = _interactionDefinition.GetInteractionText(0);
+			_actionText.text = _interactionDefinition.GetInteractionText(0);
 		}
 
 		/// <summary>
