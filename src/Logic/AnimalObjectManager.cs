@@ -207,16 +207,16 @@ namespace ElleLia.VF.Breeding.Logic
                 // hour uses 30 minutes.
                 float progress = (1f / (1f + (multiplier * _sceneConfig.AnimalsDeathTimeWorkModifier)));
 
-                ulong elapsedMinutes = (ulong)(p_hours * 60f * progress);
+                ulong elapsedMinutes = (ulong)(p_hours * GameDay.MinutesPerHour * progress);
                 // Saturates at 0 instead of wrapping around the unsigned value.
                 _ageTimer = elapsedMinutes >= _ageTimer ? 0UL : _ageTimer - elapsedMinutes;
                 
-                LogDebug($"progress age with {progress * 100f}% ({(ulong)(p_hours * 60f * progress)} minutes per 1 game hour)");
+                LogDebug($"progress age with {progress * 100f}% ({(ulong)(p_hours * GameDay.MinutesPerHour * progress)} minutes per 1 game hour)");
             }
             else
             {
                 // Without the age modifier each hour takes its full sixty minutes off the timer.
-                ulong elapsedMinutes = p_hours * 60UL;
+                ulong elapsedMinutes = p_hours * GameDay.MinutesPerHour;
                 _ageTimer = elapsedMinutes >= _ageTimer ? 0UL : _ageTimer - elapsedMinutes;
             }
 

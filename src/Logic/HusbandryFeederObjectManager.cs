@@ -40,7 +40,7 @@ namespace ElleLia.VF.Breeding.Logic
         // ----------------------------
         public event Action OnInteractableUpdate;
         public event Action OnFeedValueChanged;
-        public event System.Action<int> OnFeedAdded; 
+        public event Action<int> OnFeedAdded; 
         
         
         /// <summary>

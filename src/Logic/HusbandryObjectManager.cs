@@ -52,7 +52,7 @@ namespace ElleLia.VF.Breeding.Logic
 
         private readonly HusbandryObjectData _data;
         private readonly HusbandryConfigSO _config;
-        private readonly VF.DateTime.Logic.IDateTimeSceneManager _dateTimeSceneManager;
+        private readonly IDateTimeSceneManager _dateTimeSceneManager;
         private readonly List<IAnimalObjectManager> _animals = new();
         private readonly List<SpawnerController> _spawnerControllers = new();
 
@@ -74,7 +74,7 @@ namespace ElleLia.VF.Breeding.Logic
             // The date-time manager is required (GetElement with true), and both time events are
             // subscribed here and unsubscribed in DisposeElement, so the two lists must stay in
             // step.
-            _dateTimeSceneManager = (p_container.Scene as IContainer<IContainerElement<ISceneContainer>>).GetElement<VF.DateTime.Logic.IDateTimeSceneManager>(true);
+            _dateTimeSceneManager = p_container.Scene.GetElement<IDateTimeSceneManager>(true);
             _dateTimeSceneManager.OnTimeLapse += TimeLapseHandler;
             _dateTimeSceneManager.Day.OnMinutesAdded += TimeMinutesHandler;
         }
@@ -104,12 +104,12 @@ namespace ElleLia.VF.Breeding.Logic
         {
             // Registers with the breeding scene manager while enabled; DisableElement removes it
             // again.
-            Container.Scene.As<ISceneContainer>().GetElement<IBreedingSceneManager>(true).AddHusbandry(this);
+            Container.Scene.GetElement<IBreedingSceneManager>(true).AddHusbandry(this);
         }
 
         public void DisableElement()
         {
-            Container.Scene.As<ISceneContainer>().GetElement<IBreedingSceneManager>(true).RemoveHusbandry(this);
+            Container.Scene.GetElement<IBreedingSceneManager>(true).RemoveHusbandry(this);
         }
 
 
@@ -195,7 +195,7 @@ namespace ElleLia.VF.Breeding.Logic
                 {
                     // Settlers hired less than one interval ago get a proportional share, capped
                     // at a full share. Example: interval 60, hired 30 minutes ago, factor 0.5.
-                    var factor = (float)(_dateTimeSceneManager.Day.TotalGameMinutes - settler.BecomingEmployeeMinute) / (float)_workSceneConfig.HusbandryExpInterval.TotalMinutes;
+                    var factor = (float)(_dateTimeSceneManager.Day.TotalGameMinutes - settler.BecomingEmployeeMinute) / _workSceneConfig.HusbandryExpInterval.TotalMinutes;
                     factor = Mathf.Min(factor, 1f);
                     settler.Settler.Attributes.AddAttributePoint(SettlersProfession.Attribiute, experience * factor);
                 }
@@ -218,7 +218,7 @@ namespace ElleLia.VF.Breeding.Logic
             if (_feederManager == null && feederManager != null)
                 _feederManager = feederManager;
 
-            var plateManager = p_container.GetElement<VF.Breeding.Logic.IHusbandryPlateObjectManager>(false);
+            var plateManager = p_container.GetElement<IHusbandryPlateObjectManager>(false);
             if (_plateManager == null && plateManager != null)
             {
                 _plateManager = plateManager;

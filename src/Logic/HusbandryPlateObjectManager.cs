@@ -82,7 +82,7 @@ namespace ElleLia.VF.Breeding.Logic
 
         private void SetupInteractionDefinition()
         {
-            var database = Container.Scene.Project.Databases.As<IContainer<IDatabase>>().GetElement<InteractionsDatabaseSO>(true);
+            var database = Container.Scene.Project.Databases.GetElement<InteractionsDatabaseSO>(true);
             // The definition ID is fixed; lookup is required.
             InteractionDefinition = database.GetElementByID(458782u, true);
         }

@@ -560,7 +560,7 @@ namespace ElleLia.VF.Breeding.Presentation
             }
             // Forces the new row's layout now so its size is known before the parent group is
             // marked for rebuild.
-            LayoutRebuilder.ForceRebuildLayoutImmediate(rect.transform as RectTransform);
+            LayoutRebuilder.ForceRebuildLayoutImmediate(rect);
         }
 
 
@@ -750,7 +750,7 @@ namespace ElleLia.VF.Breeding.Presentation
         private void RefreshWorkerEfficiency()
         {
             _workEfficiencyText.text =
-                $"{_workEfficiencyLocalizedLabel.GetLocalizedString()}: {$"{(float)Math.Round(_husbandryObjectManager.EfficiencyController.Efficiency * 100, 1)}"}%";
+                $"{_workEfficiencyLocalizedLabel.GetLocalizedString()}: {Math.Round(_husbandryObjectManager.EfficiencyController.Efficiency * 100, 1)}%";
         }
 
         private void LoadBuildingTab()

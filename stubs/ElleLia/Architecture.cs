@@ -157,14 +157,6 @@ namespace ElleLia.Core.Architecture.Data
     }
 
     /// <summary>
-    /// Casting helper.
-    /// </summary>
-    public static class ObjectExtensions
-    {
-        public static T As<T>(this object p_object) where T : class => p_object as T;
-    }
-
-    /// <summary>
     /// The loaded scene's managers; it binds itself into Zenject for constructor injection.
     /// </summary>
     public class GameSceneContainer : ElementsContainer<IContainerElement<ISceneContainer>>, ISceneContainer
