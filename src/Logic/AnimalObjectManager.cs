@@ -211,7 +211,7 @@ namespace ElleLia.VF.Breeding.Logic
                 // Saturates at 0 instead of wrapping around the unsigned value.
                 _ageTimer = elapsedMinutes >= _ageTimer ? 0UL : _ageTimer - elapsedMinutes;
                 
-                LogDebug($"progress age with {progress * 100f}% ({(ulong)(p_hours * GameDay.MinutesPerHour * progress)} minutes per 1 game hour)");
+                LogDebug($"progress age with {progress * 100f}% ({elapsedMinutes} minutes per 1 game hour)");
             }
             else
             {
